@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using com.google.zxing.qrcode.decoder;
-using com.google.zxing;
+using ZXing.QrCode.Internal;
+using ZXing;
 using System.IO;
 
 namespace QRCode

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
 using System.Threading;
-using com.google.zxing;
+using ZXing;
 
 namespace QRCode
 {
@@ -24,11 +24,11 @@ namespace QRCode
             _fmtList.Add(BarcodeFormat.QR_CODE);
             _fmtList.Add(BarcodeFormat.CODE_128);
             _fmtList.Add(BarcodeFormat.CODE_39);
-            _fmtList.Add(BarcodeFormat.DATAMATRIX);
+            _fmtList.Add(BarcodeFormat.DATA_MATRIX);
             _fmtList.Add(BarcodeFormat.EAN_13);
             _fmtList.Add(BarcodeFormat.EAN_8);
             _fmtList.Add(BarcodeFormat.ITF);
-            _fmtList.Add(BarcodeFormat.PDF417);
+            _fmtList.Add(BarcodeFormat.PDF_417);
             _fmtList.Add(BarcodeFormat.UPC_A);
             _fmtList.Add(BarcodeFormat.UPC_E);
         }

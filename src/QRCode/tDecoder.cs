@@ -4,8 +4,8 @@ using System.Linq;
 using System.Drawing;
 using System.Threading;
 using System.Collections;
-using com.google.zxing;
-using com.google.zxing.common;
+using ZXing;
+using ZXing.Common;
 
 namespace QRCode
 {
@@ -13,7 +13,7 @@ namespace QRCode
     {
         private ManualResetEvent _emptyEvent;
         private ManualResetEvent _resultsEvent;
-        private Hashtable _HINTS;
+        private IDictionary<DecodeHintType, object> _HINTS;
         private Reader _reader;
         public List<Result> results;
         private List<String> _errors;
@@ -23,18 +23,18 @@ namespace QRCode
             _errors = new List<String>();
             _reader = new MultiFormatReader();
             results = new List<Result>();
-            _HINTS = new System.Collections.Hashtable();
+            _HINTS = new Dictionary<DecodeHintType, object>();
         }
         private void lmImage(Bitmap bmImage)
         {
-            _lsrc = new RGBLuminanceSource((Bitmap)bmImage, bmImage.Width, bmImage.Height);
+            _lsrc = new BitmapLuminanceSource(bmImage);
         }
         private void MultiDecode(BinaryBitmap bbmap)
         {
             try
             {
-                com.google.zxing.multi.MultipleBarcodeReader mbr =
-                        new com.google.zxing.multi.GenericMultipleBarcodeReader(_reader);
+                ZXing.Multi.MultipleBarcodeReader mbr =
+                        new ZXing.Multi.GenericMultipleBarcodeReader(_reader);
                 Result[] rsl = mbr.decodeMultiple(bbmap, _HINTS);
                 if (rsl != null)
                 {
@@ -102,7 +102,7 @@ namespace QRCode
             _resultsEvent = resultsEvent;
             init();
             lmImage(bmImage);
-            ArrayList ar = new ArrayList();
+            List<BarcodeFormat> ar = new List<BarcodeFormat>();
             ar.Add(MyFormat);
             if (tryhard)
             {

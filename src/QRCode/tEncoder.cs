@@ -1,8 +1,8 @@
 using System.Drawing;
-using com.google.zxing;
-using com.google.zxing.common;
+using ZXing;
+using ZXing.Common;
 using System.Collections;
-using com.google.zxing.qrcode.decoder;
+using ZXing.QrCode.Internal;
 
 
 namespace QRCode
@@ -10,7 +10,7 @@ namespace QRCode
     class tEncoder
     {
         private string _data;
-        private Hashtable _HINTS;
+        private System.Collections.Generic.IDictionary<EncodeHintType, object> _HINTS;
 
         public tEncoder(string data)
         {
@@ -30,18 +30,18 @@ namespace QRCode
         }
         public Bitmap encode(int width, int height, ErrorCorrectionLevel ECL)
         {
-            _HINTS = new System.Collections.Hashtable();
+            _HINTS = new System.Collections.Generic.Dictionary<EncodeHintType, object>();
             _HINTS.Add(EncodeHintType.ERROR_CORRECTION, ECL);
 
             MultiFormatWriter writerMulti = new MultiFormatWriter();
-            ByteMatrix bm = writerMulti.encode(_data, BarcodeFormat.QR_CODE, width, height, _HINTS);
+            BitMatrix bm = writerMulti.encode(_data, BarcodeFormat.QR_CODE, width, height, _HINTS);
 
             Bitmap img = new Bitmap(width, height);
             for (int x = 0; x < bm.Height; x++)
             {
                 for (int q = 0; q < bm.Width; q++)
                 {
-                    if (bm.get_Renamed(q, x) == -1)
+                    if (!bm[q, x])
                     {
                         img.SetPixel(q, x, Color.White);
                     }
