@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.Linq;
 using System.Threading;
-using QRCode;
 using Xunit;
 using ZXing;
 using ZXing.QrCode.Internal;
