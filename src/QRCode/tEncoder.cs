@@ -36,7 +36,7 @@ namespace QRCode
             MultiFormatWriter writerMulti = new MultiFormatWriter();
             BitMatrix bm = writerMulti.encode(_data, BarcodeFormat.QR_CODE, width, height, _HINTS);
 
-            Bitmap img = new Bitmap(width, height);
+            Bitmap img = new Bitmap(bm.Width, bm.Height);
             for (int x = 0; x < bm.Height; x++)
             {
                 for (int q = 0; q < bm.Width; q++)

@@ -23,6 +23,9 @@ namespace QRCode.Tests
             Bitmap img = new tEncoder("hello qr").encode();
 
             Assert.Equal(new[] { "hello qr" }, multiDecoder.decode(img).Select(r => r.Text));
+
+            string longText = new string('x', 1500);
+            Assert.Equal(new[] { longText }, multiDecoder.decode(new tEncoder(longText).encode()).Select(r => r.Text));
         }
 
         [Fact]
