@@ -37,17 +37,17 @@ namespace QRCode
             BitMatrix bm = writerMulti.encode(_data, BarcodeFormat.QR_CODE, width, height, _HINTS);
 
             Bitmap img = new Bitmap(bm.Width, bm.Height);
-            for (int x = 0; x < bm.Height; x++)
+            for (int y = 0; y < bm.Height; y++)
             {
-                for (int q = 0; q < bm.Width; q++)
+                for (int x = 0; x < bm.Width; x++)
                 {
-                    if (!bm[q, x])
+                    if (!bm[x, y])
                     {
-                        img.SetPixel(q, x, Color.White);
+                        img.SetPixel(x, y, Color.White);
                     }
                     else
                     {
-                        img.SetPixel(q, x, Color.Black);
+                        img.SetPixel(x, y, Color.Black);
                     }
                 }
             }
