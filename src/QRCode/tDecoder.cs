@@ -88,17 +88,17 @@ namespace QRCode
                 _errors.Add(ex.Message);
             }
         }
-        public tDecoder(Bitmap bmImage, BarcodeFormat MyFormat, ManualResetEvent doneEvent, ManualResetEvent resultsEvent)
+        public tDecoder(Bitmap bmImage, BarcodeFormat MyFormat, ManualResetEvent emptyEvent, ManualResetEvent resultsEvent)
         {
-            constructor(bmImage, MyFormat, doneEvent, resultsEvent, true);
+            constructor(bmImage, MyFormat, emptyEvent, resultsEvent, true);
         }
-        public tDecoder(Bitmap bmImage, BarcodeFormat MyFormat, ManualResetEvent doneEvent, ManualResetEvent resultsEvent, bool tryhard)
+        public tDecoder(Bitmap bmImage, BarcodeFormat MyFormat, ManualResetEvent emptyEvent, ManualResetEvent resultsEvent, bool tryhard)
         {
-            constructor(bmImage, MyFormat, doneEvent, resultsEvent, tryhard);
+            constructor(bmImage, MyFormat, emptyEvent, resultsEvent, tryhard);
         }
-        private void constructor(Bitmap bmImage, BarcodeFormat MyFormat, ManualResetEvent doneEvent, ManualResetEvent resultsEvent, bool tryhard)
+        private void constructor(Bitmap bmImage, BarcodeFormat MyFormat, ManualResetEvent emptyEvent, ManualResetEvent resultsEvent, bool tryhard)
         {
-            _emptyEvent = doneEvent;
+            _emptyEvent = emptyEvent;
             _resultsEvent = resultsEvent;
             init();
             lmImage(bmImage);
