@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using ZXing.QrCode.Internal;
 using ZXing;
 using System.IO;
 

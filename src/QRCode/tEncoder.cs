@@ -1,7 +1,7 @@
 using System.Drawing;
 using ZXing;
 using ZXing.Common;
-using System.Collections;
+using System.Collections.Generic;
 using ZXing.QrCode.Internal;
 
 
@@ -10,7 +10,7 @@ namespace QRCode
     class tEncoder
     {
         private string _data;
-        private System.Collections.Generic.IDictionary<EncodeHintType, object> _HINTS;
+        private IDictionary<EncodeHintType, object> _HINTS;
 
         public tEncoder(string data)
         {
@@ -30,7 +30,7 @@ namespace QRCode
         }
         public Bitmap encode(int width, int height, ErrorCorrectionLevel ECL)
         {
-            _HINTS = new System.Collections.Generic.Dictionary<EncodeHintType, object>();
+            _HINTS = new Dictionary<EncodeHintType, object>();
             _HINTS.Add(EncodeHintType.ERROR_CORRECTION, ECL);
 
             MultiFormatWriter writerMulti = new MultiFormatWriter();
