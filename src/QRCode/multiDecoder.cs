@@ -109,8 +109,7 @@ namespace QRCode
             startThreadHandlerThreads();
             startDecoderThreads();
 
-            int tmpEvt = WaitHandle.WaitAny(_ThreadHandlersDoneEvents);
-            if (tmpEvt == 0)
+            if (WaitHandle.WaitAny(_ThreadHandlersDoneEvents) == 0)
             {
                 cleanupThreadHandlerThreads();
                 return new List<Result>();
